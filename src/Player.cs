@@ -134,7 +134,7 @@ namespace MaskGame
         {
             get
             {
-                return 99999f;
+                return an;
             }
             private set
             {
@@ -153,7 +153,6 @@ namespace MaskGame
         public Player(Room SpawnRoom) : base(SpawnRoom, slime_hurtboxSize, SpawnRoom.Entrance - new Vector2(0, 1), false)
         {
             ObjectRoom = SpawnRoom;
-            FeetPosition = new Vector2(200f, -1f);
             CurrentState = PlayerState.unhabited;
             CurrentForm = PlayerForm.unhabited;
             human_idle_count = 0;
