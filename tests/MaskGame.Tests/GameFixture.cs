@@ -155,7 +155,7 @@ namespace MaskGame.Tests
 
         protected void Grow(Player.PlayerForm form)
         {
-            while (player.CurrentForm != form)
+            for (int i = 0; i < 100 && player.CurrentForm != form; i++)
             {
                 Feed(1);
                 Steps(player.transition ? 80 : 0, None);

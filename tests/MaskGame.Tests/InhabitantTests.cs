@@ -62,11 +62,16 @@ namespace MaskGame.Tests
         [Fact]
         public void ACarCosts35()
         {
-            Start(Level("biomes 1 1", "#..@......C.....#\n#################"));
+            Start(Level("biomes 1 1", "#.........@......\n#################"));
             Grow(Player.PlayerForm.buff);
+            for (int i = 0; i < 100 && player.invulnerability; i++)
+            {
+                Steps(1, None);
+            }
+            player.ObjectRoom.Stuff.Add(new Car(player.ObjectRoom, player.FeetPosition - new Vector2(300, 0)));
             float juice = player.juice;
 
-            for (int i = 0; i < 400 && !player.invulnerability; i++)
+            for (int i = 0; i < 100 && !player.invulnerability; i++)
             {
                 juice = player.juice;
                 Steps(1, None);

@@ -116,8 +116,17 @@ namespace MaskGame.Tests
             Assert.False(Input.double_tap);
             Assert.True(Input.left_double_tap_waiting);
 
+            // Player allows a charge for the next frame only.
+            Input.special_double_tap_waiting_allowed = true;
+            Input.Update(none);
+            Input.Update(left);
+            Assert.True(Input.double_tap);
+            Assert.Equal(0, Input.double_tap_waiting_frames);
+
             // A charge counts the frames the second press is held and reports them on release,
             // unless the hold is to be ignored.
+            Input.Update(none);
+            Input.Update(left);
             Input.Update(none);
             Input.special_double_tap_waiting_allowed = true;
             Input.Update(left);
