@@ -11,7 +11,7 @@ namespace MaskGame
     /// </summary>
     public class Save
     {
-        static readonly string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MaskGame", "save.txt");
+        static readonly string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "MaskGame", "save.txt");
 
         public static Save Instance = Read();
 

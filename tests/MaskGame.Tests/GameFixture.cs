@@ -26,7 +26,8 @@ namespace MaskGame.Tests
         [ModuleInitializer]
         internal static void KeepSaveAway()
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory("maskgame").FullName);
+            // A folder that does not exist yet, as on a new user's machine.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Directory.CreateTempSubdirectory("maskgame").FullName, "config"));
         }
 
         public GameFixture()
