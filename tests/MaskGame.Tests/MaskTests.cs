@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using MaskGame;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace MaskGame.Tests
@@ -40,6 +43,27 @@ namespace MaskGame.Tests
 
             Assert.Same(new Mask(7).sprite, Player.MaskSprite);
             Assert.Contains(7, Save.Read().unlocked_masks);
+            Assert.True(File.Exists(Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "MaskGame", "save.txt")));
+        }
+
+        [Fact]
+        public void OnWorldTxtAHumanBackInRoomOneFromTheLastRoomPutsOnMaskFifteen()
+        {
+            Start(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Content", "levels", "world.txt")));
+            Grow(Player.PlayerForm.human);
+
+            // Walks over the edge into the last room, then from room 2 over the edge into room 1.
+            player.FeetPosition = new Vector2(world.Rooms[5].Bounds.Left - 30, world.Rooms[5].Entrance.Y);
+            Steps(20, R);
+            Assert.Equal(5, player.ObjectRoom.index);
+            Assert.NotSame(new Mask(15).sprite, Player.MaskSprite);
+            player.FeetPosition = new Vector2(world.Rooms[2].Bounds.Left + 30, world.Rooms[2].Entrance.Y);
+            Steps(20, L);
+
+            Assert.Equal(1, player.ObjectRoom.index);
+            Assert.Equal(Player.PlayerForm.human, player.CurrentForm);
+            Assert.Same(new Mask(15).sprite, Player.MaskSprite);
+            Assert.Contains(15, Save.Read().unlocked_masks);
         }
     }
 }
