@@ -20,6 +20,8 @@ namespace MaskGame.Tests
     /// </summary>
     public class GameFixture
     {
+        public static readonly string WorldTxt = Path.Combine(AppContext.BaseDirectory, "Content", "levels", "world.txt");
+
         public Game1 game;
         BlockingCollection<Action> work = new BlockingCollection<Action>();
 
@@ -43,7 +45,7 @@ namespace MaskGame.Tests
             thread.Start();
             Run(() =>
             {
-                game = new Game1(Path.Combine(AppContext.BaseDirectory, "Content", "levels", "world.txt"));
+                game = new Game1(WorldTxt);
                 game.RunOneFrame();
             });
         }

@@ -49,7 +49,7 @@ namespace MaskGame.Tests
         [Fact]
         public void OnWorldTxtAHumanBackInRoomOneFromTheLastRoomPutsOnMaskFifteen()
         {
-            Start(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Content", "levels", "world.txt")));
+            Start(File.ReadAllText(GameFixture.WorldTxt));
             Grow(Player.PlayerForm.human);
 
             // Walks over the edge into the last room, then from room 2 over the edge into room 1.

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using MaskGame;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -17,7 +16,7 @@ namespace MaskGame.Tests
         {
             fixture.Run(() =>
             {
-                game.level = Path.Combine(AppContext.BaseDirectory, "Content", "levels", "world.txt");
+                game.level = GameFixture.WorldTxt;
                 game.StartRun();
             });
             Assert.Equal(Player.PlayerForm.unhabited, player.CurrentForm);
