@@ -1919,7 +1919,7 @@ namespace MaskGame
                 // Column of the current frame in the sheet. With a 240-wide sheet, 60-wide frames
                 // and frame 6, there are 4 columns, so this is column 2 and the offset is 120.
                 float atlasU = (CurrentSprite.frameIndex % (CurrentSprite.Texture.Width / CurrentSprite.frameWidth)) * CurrentSprite.frameWidth;
-                float atlasV = (CurrentSprite.frameIndex - CurrentSprite.frameIndex % (CurrentSprite.Texture.Width / CurrentSprite.frameWidth)) * CurrentSprite.frameHeight;
+                float atlasV = (CurrentSprite.frameIndex / (CurrentSprite.Texture.Width / CurrentSprite.frameWidth)) * CurrentSprite.frameHeight;
                 Jam.Parameters["spritesheet_offset_x"].SetValue(atlasU);
                 Jam.Parameters["spritesheet_offset_y"].SetValue(atlasV);
                 Jam.Parameters["spritesheet_width"].SetValue((float)CurrentSprite.Texture.Width);

@@ -1,6 +1,7 @@
 using System;
 using MaskGame;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace MaskGame.Tests
@@ -28,6 +29,26 @@ namespace MaskGame.Tests
             Assert.Equal(0, player.ObjectRoom.index);
             Assert.Equal(world.Rooms[0].Entrance.X, player.FeetPosition.X);
             Assert.True(player.IsOnGround(world));
+        }
+
+        [Fact]
+        public void TheBodyIsCutFromTheRowAndColumnOfItsFrame()
+        {
+            Start(Level("biomes 1 1", "#..@......\n##########"));
+            Effect jam = null;
+            fixture.Run(() =>
+            {
+                // Frame 3 of a sheet two frames wide and two high is the second of the second row.
+                player.CurrentSprite = new Sprite(4, 10, 20, 100f, new Texture2D(game.GraphicsDevice, 20, 40), 1f, true, false, 1, 3);
+                SpriteBatch spriteBatch = new SpriteBatch(game.GraphicsDevice);
+                spriteBatch.Begin(SpriteSortMode.Immediate);
+                player.DrawBody(spriteBatch);
+                spriteBatch.End();
+                jam = game.Content.Load<Effect>("Jam2");
+            });
+
+            Assert.Equal(10f, jam.Parameters["spritesheet_offset_x"].GetValueSingle());
+            Assert.Equal(20f, jam.Parameters["spritesheet_offset_y"].GetValueSingle());
         }
 
         [Fact]
