@@ -2274,8 +2274,8 @@ namespace MaskGame
                 else if(CurrentState == PlayerState.crouch)
                 {
                     CurrentState = PlayerState.crouch;
-                    Velocity.Y = -16;
-                    Velocity.X = Bump.X / 2;
+                    Bump.Y = -16;
+                    Bump.X = Bump.X / 2;
                 }
                 Velocity = Bump;
             }
