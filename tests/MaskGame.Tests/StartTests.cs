@@ -40,12 +40,9 @@ namespace MaskGame.Tests
             {
                 // Frame 3 of a sheet two frames wide and two high is the second of the second row.
                 player.CurrentSprite = new Sprite(4, 10, 20, 100f, new Texture2D(game.GraphicsDevice, 20, 40), 1f, true, false, 1, 3);
-                SpriteBatch spriteBatch = new SpriteBatch(game.GraphicsDevice);
-                spriteBatch.Begin(SpriteSortMode.Immediate);
-                player.DrawBody(spriteBatch);
-                spriteBatch.End();
                 jam = game.Content.Load<Effect>("Jam2");
             });
+            Draw();
 
             Assert.Equal(10f, jam.Parameters["spritesheet_offset_x"].GetValueSingle());
             Assert.Equal(20f, jam.Parameters["spritesheet_offset_y"].GetValueSingle());
