@@ -129,16 +129,16 @@ namespace MaskGame
         public bool peace_mask_obtained;
         public bool arrow_mask_obtained;
         public bool neutral_mask_obtained;
-        float an;
+        float juice_amount;
         public float juice
         {
             get
             {
-                return an;
+                return juice_amount;
             }
             private set
             {
-                an = value;
+                juice_amount = value;
             }
         }
 
