@@ -890,7 +890,7 @@ namespace MaskGame
                     {
                         AirKick();
                     }
-                    else if (!transition && !Input.left && !Input.right && !transition && CurrentState != PlayerState.attack && CurrentState != PlayerState.air_attack)
+                    else if (!transition && !Input.left && !Input.right && CurrentState != PlayerState.attack && CurrentState != PlayerState.air_attack)
                     {
                         Input.special_double_tap_waiting_allowed = true;
                     }
@@ -975,12 +975,12 @@ namespace MaskGame
                                 // direction.
                                 if (Input.movement_direction == 1 && Velocity.X < Input.movement_direction * 5)
                                 {
-                                    ApplyForce(new Vector2((float)Input.movement_direction, 0));
+                                    ApplyForce(new Vector2(Input.movement_direction, 0));
                                     PlayerDirection = Input.direction;
                                 }
                                 if (Input.movement_direction == -1 && Velocity.X > Input.movement_direction * 5)
                                 {
-                                    ApplyForce(new Vector2((float)Input.movement_direction, 0));
+                                    ApplyForce(new Vector2(Input.movement_direction, 0));
                                     PlayerDirection = Input.direction;
                                 }
                             }
@@ -1779,11 +1779,10 @@ namespace MaskGame
                         if (!enn.Hurtbox.Intersects(this.Hitbox) && enn.Hitbox.Intersects(this.Hurtbox))
                         {
                             Console.WriteLine("player auto bump");
-                            Vector2 Bump = new Vector2();
                             // The vertical part is 0 when the player is level with or below the
                             // enemy and negative when above, so the push never points down. A zero
                             // vector becomes straight up, because normalising zero would give NaN.
-                            Bump = new Vector2(this.Hurtbox.Center.X - obj.Hurtbox.Center.X, Math.Min(this.Hurtbox.Center.Y, obj.Hurtbox.Center.Y) - obj.Hurtbox.Center.Y);
+                            Vector2 Bump = new Vector2(this.Hurtbox.Center.X - obj.Hurtbox.Center.X, Math.Min(this.Hurtbox.Center.Y, obj.Hurtbox.Center.Y) - obj.Hurtbox.Center.Y);
                             if(Bump == new Vector2(0, 0))
                             {
                                 Bump = new Vector2(0f, -1f);
@@ -1816,8 +1815,7 @@ namespace MaskGame
                         if (((Car)obj).Hurtbox.Intersects(Hurtbox))
                         {
                             Console.WriteLine("player car bump");
-                            Vector2 Bump = new Vector2();
-                            Bump = new Vector2(this.Hurtbox.Center.X - obj.Hurtbox.Center.X, Math.Min(this.Hurtbox.Center.Y, obj.Hurtbox.Center.Y) - obj.Hurtbox.Center.Y);
+                            Vector2 Bump = new Vector2(this.Hurtbox.Center.X - obj.Hurtbox.Center.X, Math.Min(this.Hurtbox.Center.Y, obj.Hurtbox.Center.Y) - obj.Hurtbox.Center.Y);
                             if (Bump == new Vector2(0, 0))
                             {
                                 Bump = new Vector2(0f, -1f);
@@ -1843,8 +1841,7 @@ namespace MaskGame
                     {
                         if (obj.push_player)
                         {
-                            Vector2 Bump = new Vector2();
-                            Bump = new Vector2(this.Hurtbox.Center.X - obj.Hurtbox.Center.X, Math.Min(this.Hurtbox.Center.Y, obj.Hurtbox.Center.Y) - obj.Hurtbox.Center.Y);
+                            Vector2 Bump = new Vector2(this.Hurtbox.Center.X - obj.Hurtbox.Center.X, Math.Min(this.Hurtbox.Center.Y, obj.Hurtbox.Center.Y) - obj.Hurtbox.Center.Y);
                             // Pushers always give a sideways component. A zero X becomes -1, which
                             // also keeps the vector from being zero before it is normalised.
                             if (Bump.X == 0)
