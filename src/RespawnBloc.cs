@@ -10,7 +10,7 @@ namespace MaskGame
         /// The base position is the bottom-center of Rect, as with player.FeetPosition; e.g. Rect
         /// (10, 20, 40, 30) gives (30, 50).
         /// </summary>
-        public RespawnBloc(Rectangle Rect, Room SpawnRoom, Vector2 RespawnPosition) : base(SpawnRoom, new Vector2(Rect.Width, Rect.Height), new Vector2(Rect.X+0.5f*Rect.Width, Rect.Y+Rect.Height + 0f*Rect.Height), false)
+        public RespawnBloc(Rectangle Rect, Room SpawnRoom, Vector2 RespawnPosition) : base(SpawnRoom, new Vector2(Rect.Width, Rect.Height), new Vector2(Rect.X+0.5f*Rect.Width, Rect.Y+Rect.Height), false)
         {
             // Zero gravity keeps the zone fixed where it was placed.
             Gravity = 0;
